@@ -16,19 +16,12 @@ namespace UnityEngine
         /// <summary>False for null and for a destroyed object, as the engine's objects test.</summary>
         public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
 
+        /// <summary>Destroys a game object with its components and children.</summary>
         public static void Destroy(Object o)
         {
-            GameObject go = o as GameObject;
-            if (go != null)
-            {
-                go.transform.Attach(null);
-                go.MarkDestroyed();
-            }
-            else if (o is Component)
-            {
-                o.destroyed = true;
-                ((Component)o).gameObject.components.Remove((Component)o);
-            }
+            GameObject go = (GameObject)o;
+            go.transform.Attach(null);
+            go.MarkDestroyed();
         }
 
         /// <summary>There is one scene and it is never unloaded, so this changes nothing.</summary>

@@ -50,7 +50,7 @@ namespace UnityEngine
     {
         public float radius = 0.5f;
 
-        public float worldRadius
+        internal float worldRadius
         {
             get
             {
