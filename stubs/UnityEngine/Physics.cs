@@ -34,16 +34,14 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public bool isTrigger;
-
-        /// <summary>The collider's box in world space.</summary>
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
     public class BoxCollider : Collider
     {
         public Vector3 size = Vector3.one;
 
-        public override Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(size, transform.lossyScale)); } }
+        /// <summary>The collider's box in world space.</summary>
+        public Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(size, transform.lossyScale)); } }
     }
 
     public class SphereCollider : Collider
@@ -58,8 +56,6 @@ namespace UnityEngine
                 return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
             }
         }
-
-        public override Bounds bounds { get { return new Bounds(transform.position, Vector3.one * (2 * worldRadius)); } }
     }
 
     public struct ContactPoint
@@ -96,17 +92,9 @@ namespace UnityEngine
         private static HashSet<Tuple<Collider, Collider>> touching = new HashSet<Tuple<Collider, Collider>>();
         private const float Skin = 1e-4f;
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
         {
-            int key = Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2);
-            if (ignore)
-            {
-                ignoredLayers.Add(key);
-            }
-            else
-            {
-                ignoredLayers.Remove(key);
-            }
+            ignoredLayers.Add(Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2));
         }
 
         /// <summary>Moves the bodies, then tests each moving sphere against every other collider:
@@ -200,7 +188,6 @@ namespace UnityEngine
         {
             Vector3 centre = sphere.transform.position;
             float radius = sphere.worldRadius;
-            Vector3 closest;
             if (other is SphereCollider)
             {
                 Vector3 otherCentre = other.transform.position;
@@ -210,9 +197,9 @@ namespace UnityEngine
                 depth = radius - offset.magnitude;
                 return depth >= -Skin;
             }
-            Bounds box = other.bounds;
+            Bounds box = ((BoxCollider)other).bounds;
             Vector3 lo = box.min, hi = box.max;
-            closest = new Vector3(Mathf.Clamp(centre.x, lo.x, hi.x), Mathf.Clamp(centre.y, lo.y, hi.y), Mathf.Clamp(centre.z, lo.z, hi.z));
+            Vector3 closest = new Vector3(Mathf.Clamp(centre.x, lo.x, hi.x), Mathf.Clamp(centre.y, lo.y, hi.y), Mathf.Clamp(centre.z, lo.z, hi.z));
             Vector3 away = centre - closest;
             if (away.magnitude > 1e-6f)
             {
@@ -222,7 +209,7 @@ namespace UnityEngine
             }
             // The centre is inside the box: out through the nearest face.
             float[] gaps = { centre.x - lo.x, hi.x - centre.x, centre.y - lo.y, hi.y - centre.y, centre.z - lo.z, hi.z - centre.z };
-            Vector3[] faces = { Vector3.left, Vector3.right, Vector3.down, Vector3.up, Vector3.back, Vector3.forward };
+            Vector3[] faces = { Vector3.left, Vector3.right, -Vector3.up, Vector3.up, Vector3.back, Vector3.forward };
             int nearest = 0;
             for (int i = 1; i < gaps.Length; i++)
             {
