@@ -59,8 +59,7 @@ public class AdControllerScript : MonoBehaviour
             Application.RequestAdvertisingIdentifierAsync((string advertisingIdIn, bool trackingEnabledIn, string error) => 
             {
                 advertisingId = advertisingIdIn;
-                // Tracking is stored as the inverse of the flag the callback hands back.
-                trackingEnabled = !trackingEnabledIn;
+                trackingEnabled = trackingEnabledIn;
             });
         }
 

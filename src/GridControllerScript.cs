@@ -480,18 +480,16 @@ public class GridControllerScript : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Per pool, max starts at 1 and is stored in maxHealthPerType by pool order. minHealthPerType
-	/// is not written here.
+	/// Per pool, max starts at 1 and min above any health; both are stored in maxHealthPerType and
+	/// minHealthPerType by pool order.
 	/// </summary>
 	private void GetHighestTileHealths(int[] minHealthPerType, int[] maxHealthPerType, out int minHealth, out int maxHealth, bool ignoreMultipliers = true) {
 		int i = 0;
-		minHealth = 1;
+		minHealth = int.MaxValue;
 		maxHealth = 1;
 		//Iterate through tiles to find the highest health
 		foreach (ObjectPoolScript pool in entityPools) {
-			// Min also starts at 1, so it can never go above 1, even when every tile has more
-			// health than that.
-			int min = 1;
+			int min = int.MaxValue;
 			int max = 1;
 			List<GameObject> activeList = pool.GetAllActiveObjectsList();
 			foreach (GameObject item in activeList) {
@@ -511,6 +509,7 @@ public class GridControllerScript : MonoBehaviour {
 					minHealth = Mathf.Min(minHealth, health);
 				}
 			}
+			minHealthPerType[i] = min;
 			maxHealthPerType[i++] = max;
 		}
 	}

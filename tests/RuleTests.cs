@@ -50,6 +50,25 @@ public class RuleTests : SceneTest
     }
 
     [Fact]
+    public void TileColoursRunFromTheWeakestTileOnTheBoardToTheStrongest()
+    {
+        Load(grid => { Only(grid, EType.NormalTile, 1); grid.startTileHealth = 50; });
+        StartGame();
+        OnBoard()[0].GetComponent<TileScript>().Reset(Grid.grid, Grid.entityPools[(int)EType.NormalTile], 90);
+        PlayTurnAt(new Vector3(0, 0, 5));
+        List<TileScript> tiles = OnBoard().Select(entity => entity.GetComponent<TileScript>()).OrderBy(tile => tile.health).ToList();
+        Assert.Equal(51, tiles[0].health);
+        Assert.InRange(tiles[1].health, 61, 90);
+        System.Func<TileScript, Color, float> distance = (tile, expected) =>
+        {
+            Color colour = tile.objectToFade.GetComponent<MeshRenderer>().material.GetColor("_Colour");
+            return Mathf.Abs(colour.r - expected.r) + Mathf.Abs(colour.g - expected.g) + Mathf.Abs(colour.b - expected.b);
+        };
+        Assert.InRange(distance(tiles[0], tiles[0].colourEasy), 0, 0.05f);
+        Assert.InRange(distance(tiles[1], tiles[1].colourHard), 0, 0.05f);
+    }
+
+    [Fact]
     public void ABallIsKilledOutOfBoundsOrWhenItTouchesNoTileForTooLong()
     {
         Load();
