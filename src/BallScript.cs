@@ -75,8 +75,8 @@ public class BallScript : MonoBehaviour
     }
 
     /// <summary>
-    /// The old state's cleanup runs before the new state's setup, so leaving Pickup restores the
-    /// Ball layer and a solid collider before any new settings apply.
+    /// The old state's cleanup runs before the new state's setup, so leaving Pickup or Intro
+    /// restores the Ball layer and a solid, enabled collider before any new settings apply.
     /// </summary>
     public void SetState(EState newState)
     {
@@ -183,6 +183,11 @@ public class BallScript : MonoBehaviour
         {
             case EState.Pickup:
                 entity.enableDropping = false;
+                sphere.isTrigger = false;
+                gameObject.layer = LayerMask.NameToLayer("Ball");
+                break;
+            case EState.Intro:
+                sphere.enabled = true;
                 sphere.isTrigger = false;
                 gameObject.layer = LayerMask.NameToLayer("Ball");
                 break;
@@ -422,7 +427,7 @@ public class BallScript : MonoBehaviour
     public void SetLocalPosition(Vector3 newPosition)
     {
         transform.localPosition = newPosition;
-        lastPosition = newPosition;
+        lastPosition = transform.position;
     }
 
     /// <summary>

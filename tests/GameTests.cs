@@ -33,6 +33,10 @@ public class GameTests : SceneTest
     {
         Load(grid => grid.startNumBalls = 3);
         StartGame();
+        foreach (GameObject item in Grid.entityPools[(int)EType.Ball].GetAllObjects())
+        {
+            item.GetComponent<BallScript>().SetState(BallScript.EState.Intro);
+        }
         scene.Mouse(0, 0, true, 1);
         scene.Mouse(0.05f, -0.2f, true, 60);
         Vector3 opposite = new Vector3(-0.05f * Screen.width / Screen.height, 0, 0.2f);
@@ -50,6 +54,7 @@ public class GameTests : SceneTest
         Assert.Single(Balls(BallScript.EState.Moving));
         Frames(15);
         Assert.Equal(3, Balls(BallScript.EState.Moving).Count);
+        Assert.All(Balls(BallScript.EState.Moving), ball => Assert.True(ball.sphere.enabled && !ball.sphere.isTrigger && ball.gameObject.layer == LayerMask.NameToLayer("Ball")));
     }
 
     [Fact]
