@@ -106,7 +106,7 @@ public class AdControllerScript : MonoBehaviour
         Heyzap.HZInterstitialAd.SetDisplayListener(interstitialListener);
 
 
-        Heyzap.HZIncentivizedAd.AdDisplayListener incentisedListener = delegate(string adState, string adTag)
+        Heyzap.HZIncentivizedAd.AdDisplayListener incentivisedListener = delegate(string adState, string adTag)
         {
             if (adState.Equals("show"))
             {
@@ -155,7 +155,7 @@ public class AdControllerScript : MonoBehaviour
                 AudioListener.pause = false;
             }
         };
-        Heyzap.HZIncentivizedAd.SetDisplayListener(incentisedListener);
+        Heyzap.HZIncentivizedAd.SetDisplayListener(incentivisedListener);
 
         Heyzap.HZBannerAd.AdDisplayListener bannerListener = delegate(string adState, string adTag)
         {

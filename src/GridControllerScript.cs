@@ -139,7 +139,7 @@ public class GridControllerScript : MonoBehaviour {
 	///FixedUpdate - handles game physics
 	private void FixedUpdate () {
 		if (state == EState.Play) {
-			ProccessGravitySources();
+			ProcessGravitySources();
 		}
 	}
 
@@ -384,7 +384,7 @@ public class GridControllerScript : MonoBehaviour {
 	#region Intersecting
 
 	///Went through each ball, magnet and fan, processing the gravity affects between them
-	private void ProccessGravitySources() {
+	private void ProcessGravitySources() {
 		// Every active ball is checked against every magnet and fan, so the cost grows with balls
 		// times sources.
 		List<GameObject> ballList = entityPools[(int)GridEntityScript.EType.Ball].GetAllActiveObjectsList();
@@ -426,8 +426,8 @@ public class GridControllerScript : MonoBehaviour {
 				int movingBalls = GetNumberOfBalls(BallScript.EState.Moving);
 				// After launching ends, the count goes up as balls leave the Moving state. With 10
 				// balls and 3 still moving, it shows 7.
-				int movingBallsLargeTen = numBalls - movingBalls;
-				paddleDestValue = movingBallsLargeTen;
+				int ballsReturned = numBalls - movingBalls;
+				paddleDestValue = ballsReturned;
 			}
 		}	else {
 			paddleDestValue = numBalls;
@@ -517,18 +517,18 @@ public class GridControllerScript : MonoBehaviour {
 	private void GenerateTokensInFreeCells() {
 		// Marks each cell that already holds an entity, including balls, so tokens only go into
 		// empty cells.
-		bool[,] grid = new bool[this.grid.numCells.x, this.grid.numCells.y];
+		bool[,] occupiedCells = new bool[grid.numCells.x, grid.numCells.y];
 		foreach (ObjectPoolScript pool in entityPools) {
 			List<GameObject> activeList = pool.GetAllActiveObjectsList();
 			foreach (GameObject item in activeList) {
 				GridEntityScript entity = item.GetComponent<GridEntityScript>();
-				grid[entity.gridCell.x, entity.gridCell.y] = true;
+				occupiedCells[entity.gridCell.x, entity.gridCell.y] = true;
 			}
 		}
-		for (int i = 0; i < this.grid.numCells.x; i++) {
+		for (int i = 0; i < grid.numCells.x; i++) {
 			// Rows 0 and 1 are skipped, so these tokens never spawn next to the bottom.
-			for (int j = 2; j < this.grid.numCells.y; j++) {	//Token can't spawn next to wall
-				if (grid[i,j] == false) {
+			for (int j = 2; j < grid.numCells.y; j++) {	//Token can't spawn next to wall
+				if (occupiedCells[i,j] == false) {
 					CreateEntity(new IntVector2(i,j), 1, GridEntityScript.EType.Token);
 				}
 			}
@@ -654,7 +654,7 @@ public class GridControllerScript : MonoBehaviour {
 		}
 	}
 
-	///Loundness texture for many impacts in one frame
+	///Limits the loudness of many impacts in one frame
 	public bool CanPlayImpact() {
 		// Only the first call each frame returns true. LateUpdate resets the counter.
 		if (impactCounter++ == 0) {
