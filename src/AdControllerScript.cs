@@ -297,9 +297,7 @@ public class AdControllerScript : MonoBehaviour
             return false;
         }
 
-        bool available = false;
-
-        available = Heyzap.HZIncentivizedAd.IsAvailable();
+        bool available = Heyzap.HZIncentivizedAd.IsAvailable();
 
         if (available == false)
         {

@@ -137,7 +137,7 @@ public class AlertPanelScript : MonoBehaviour
     /// </summary>
     public void OnTick()
     {
-        if (state == AlertPanelScript.EState.On)
+        if (state == EState.On)
         {
             if (tickCallback != null)
             {
@@ -149,7 +149,7 @@ public class AlertPanelScript : MonoBehaviour
 
     public void OnCross()
     {
-        if (state == AlertPanelScript.EState.On)
+        if (state == EState.On)
         {
             if (crossCallback != null)
             {

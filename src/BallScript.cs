@@ -362,9 +362,7 @@ public class BallScript : MonoBehaviour
     
     private void CheckPositionValid()
     {
-        bool validPosition = true;
-        
-        validPosition = gridController.grid.gridOuterBounds.Contains(transform.position);
+        bool validPosition = gridController.grid.gridOuterBounds.Contains(transform.position);
 
         if (validPosition && timeSinceSpecialCollision > timeBeforeKillBall)
         {

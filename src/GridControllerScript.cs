@@ -361,7 +361,7 @@ public class GridControllerScript : MonoBehaviour {
 
 	private void UpdateIntroBall() {
 		if (state == EState.IntroIdle) {
-			introBallRoot.gameObject.SetActive(true);
+			introBallRoot.SetActive(true);
 			// introT moves toward 1 while in IntroIdle and toward 0 otherwise, at introBallSpeed
 			// per second. SmoothStep eases the slide in both directions.
 			introT = Mathf.Clamp01(introT + Time.deltaTime * introBallSpeed);
@@ -370,7 +370,7 @@ public class GridControllerScript : MonoBehaviour {
 			introT = Mathf.Clamp01(introT - Time.deltaTime * introBallSpeed);
 			introBallRoot.transform.position = Vector3.Lerp(introBallOffscreenPos, introBallOnscreenPos, Mathf.SmoothStep(0, 1, introT)); 
 			if (introT == 0) {
-				introBallRoot.gameObject.SetActive(false);
+				introBallRoot.SetActive(false);
 			}
 		}
 		// Keeps the intro ball sitting on the floor: grid height plus the ball's scaled radius.

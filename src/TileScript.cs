@@ -138,7 +138,7 @@ public class TileScript : MonoBehaviour {
 	{
 		int minHealth = GameSceneScript.instance.gridController.GetMinHealth();
 		int maxHealth = GameSceneScript.instance.gridController.GetMaxHealth();
-		float range = (float)(maxHealth - minHealth);
+		float range = maxHealth - minHealth;
 		
 		// The range is at least 10, so the colour does not swing fully across a narrow spread of
 		// healths.
